@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Shared.Data.Database;
 using Shared.Data.Entities;
 using Shared.Events;
 using Shared.Events.Interfaces;

@@ -1,0 +1,3 @@
+namespace Shared.Events;
+
+public record EntitiesChangedEvent<T>(List<Guid> Ids);

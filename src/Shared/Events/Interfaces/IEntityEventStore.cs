@@ -1,0 +1,7 @@
+namespace Shared.Events.Interfaces;
+
+public interface IEntityEventStore
+{
+    void RegisterHandler<TEvent>(Action<TEvent> handler);
+    void Publish(object evt);
+}
