@@ -160,7 +160,7 @@ public class DocumentLineComponent : ComponentBase
 
     protected void AddRemainingQuantity(DocumentLineAllocationModel documentLineAllocation)
     {
-        documentLineAllocation.Quantity = DocumentLine.OrderedQuantity;
+        documentLineAllocation.Quantity += RemainingQuantity;
     }
 
     protected async Task AddCustomQuantity(DocumentLineAllocationModel documentLineAllocation)
