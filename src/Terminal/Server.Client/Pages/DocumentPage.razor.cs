@@ -116,11 +116,15 @@ namespace Server.Client.Pages
             _palletHandlingUnitType = handlingUnitTypes.First(hut => hut.Code == HandlingUnitType.Pallet);
 
             LotTypes = await LotTypeService.GetAllAsync();
-            layoutService.OnTextInputAction += async (text) => await ProcessBarcode(text);
+            layoutService.OnTextInputAction += OnTextInput;
             await LoadDocument();
             isLoading = false;
             ChangeLoaderVisibility(false);
         }
+
+        private async void OnTextInput(string text) => await ProcessBarcode(text);
+
+        public void Dispose() => layoutService.OnTextInputAction -= OnTextInput;
 
         protected async Task LoadDocument()
         {
