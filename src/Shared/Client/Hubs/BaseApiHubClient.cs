@@ -7,7 +7,7 @@ using Shared.Events.Interfaces;
 namespace Shared.Client.Hubs;
 
 /// <summary>The connection to the central server's hub: invokes its methods and publishes the entity changes it pushes.</summary>
-public class BaseApiHubClient
+public class BaseApiHubClient : IAsyncDisposable
 {
     private readonly IEntityEventStore _entityEventStore;
     private HubConnection? _connection;
@@ -24,15 +24,12 @@ public class BaseApiHubClient
         await _connection.StartAsync();
     }
 
-    public Task<T> InvokeAsync<T>(string methodName, params object?[] args)
-    {
-        if (_connection is null)
-            throw new InvalidOperationException("Not connected to the central server.");
-        return _connection.InvokeCoreAsync<T>(methodName, args);
-    }
+    public Task<T> InvokeAsync<T>(string methodName, params object?[] args) => _connection!.InvokeCoreAsync<T>(methodName, args);
 
     public Task<bool> Terminal_PrintLabelsAsync(Guid printServerId, Guid documentId, string? printer, string? report, int copies)
         => InvokeAsync<bool>("Terminal_PrintLabels", printServerId, documentId, printer, report, copies);
+
+    public ValueTask DisposeAsync() => _connection?.DisposeAsync() ?? ValueTask.CompletedTask;
 
     private void PublishEntitiesChanged(EntitiesChangedMessage message)
     {
