@@ -116,6 +116,19 @@ public class DocumentPageTests : TerminalTestContext
     }
 
     [Fact]
+    public void PaletizarNumbersTheNewPalletAfterTheSavedOnes()
+    {
+        var cut = RenderPage<DocumentPage>(("DocType", "RM"), ("Barcode", "RM0003"));
+        cut.WaitForAssertion(() => Assert.Contains("2 - LOT-S3 | PAL0001", Line(cut, "Anilha M8")), Timeout);
+
+        Scan(cut, "SUP-S-003");
+        ScanLot(cut, "L9", 1);
+        Click(cut, "button", "Paletizar");
+
+        cut.WaitForAssertion(() => Assert.Contains("1 - L9 | PAL0002", Line(cut, "Anilha M8")), Timeout);
+    }
+
+    [Fact]
     public async Task GravarOnAPartlyReceivedDocumentAsksAndOnSimStoresItFinished()
     {
         var cut = OpenRM0001();

@@ -49,4 +49,18 @@ public class ListPagesTests : TerminalTestContext
             new[] { "Documents/RM/RM0001" },
             cut.FindAll("a[href^='Documents/']").Select(a => a.GetAttribute("href"))), Timeout);
     }
+
+    [Fact]
+    public void DocumentsLoadsTheNewTypeWhenTheRouteChangesOnTheSamePage()
+    {
+        var cut = RenderPage<Documents>(("DocType", "RM"));
+        cut.WaitForAssertion(() => Assert.Contains("Documents/RM/RM0001", cut.Markup), Timeout);
+
+        cut.Render(layout => layout.Add(l => l.Body, Page<Documents>(("DocType", "GT"))));
+
+        cut.WaitForAssertion(() => Assert.Equal(
+            new[] { "Documents/GT/GT0003" },
+            cut.FindAll("a[href^='Documents/']").Select(a => a.GetAttribute("href"))), Timeout);
+        Assert.Contains("Guias de Transporte", cut.Markup);
+    }
 }

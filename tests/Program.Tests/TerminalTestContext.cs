@@ -49,11 +49,14 @@ public abstract class TerminalTestContext : BunitContext, IAsyncLifetime
     }
 
     protected IRenderedComponent<MainLayout> RenderPage<TPage>(params (string Name, object Value)[] parameters) where TPage : IComponent =>
-        Render<MainLayout>(layout => layout.Add(l => l.Body, builder =>
-        {
-            builder.OpenComponent<TPage>(0);
-            foreach (var parameter in parameters)
-                builder.AddAttribute(1, parameter.Name, parameter.Value);
-            builder.CloseComponent();
-        }));
+        Render<MainLayout>(layout => layout.Add(l => l.Body, Page<TPage>(parameters)));
+
+    /// <summary>The layout's body as the router gives it: the page with its route values.</summary>
+    protected static RenderFragment Page<TPage>(params (string Name, object Value)[] parameters) where TPage : IComponent => builder =>
+    {
+        builder.OpenComponent<TPage>(0);
+        foreach (var parameter in parameters)
+            builder.AddAttribute(1, parameter.Name, parameter.Value);
+        builder.CloseComponent();
+    };
 }

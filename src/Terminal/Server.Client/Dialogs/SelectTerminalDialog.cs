@@ -14,7 +14,7 @@ using Server.Client.Services;
 
 namespace Server.Client.Dialogs;
 
-public class SelectTerminalDialog : ComponentBase
+public class SelectTerminalDialog : ComponentBase, IDisposable
 {
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
 
@@ -80,14 +80,18 @@ public class SelectTerminalDialog : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         
-        entityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal>>((evt) =>
-        {
-            RefreshTerminals();
-        });
+        entityEventStore.RegisterHandler<EntitiesChangedEvent<Terminal>>(OnTerminalsChanged);
 
         await RefreshTerminals();
     }
     
+    private void OnTerminalsChanged(EntitiesChangedEvent<Terminal> evt)
+    {
+        RefreshTerminals();
+    }
+
+    public void Dispose() => entityEventStore.UnregisterHandler<EntitiesChangedEvent<Terminal>>(OnTerminalsChanged);
+
     protected async Task RefreshTerminals()
     {
         terminals = await terminalService.GetByTerminalTypeCodeAsync("handheld");

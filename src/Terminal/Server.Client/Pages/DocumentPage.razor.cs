@@ -179,7 +179,7 @@ namespace Server.Client.Pages
                 return;
             }
 
-            var maxCounter = (HandlingUnits.Where(hu => hu.Id is null)
+            var maxCounter = (HandlingUnits
                 .Select(hu => (int?)hu.Counter)
                 .Max() ?? 0) + 1;
 
@@ -299,6 +299,9 @@ namespace Server.Client.Pages
         protected async Task<bool> ProcessBarcode(string barcodeText)
         {
             Console.WriteLine(barcodeText);
+            if (document == null)
+                return false;
+
             var gs1Decode = await gs1Encoder.TryParse(barcodeText);
 
             if(gs1Decode.Length > 0)

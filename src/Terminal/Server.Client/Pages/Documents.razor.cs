@@ -10,7 +10,7 @@ using Shared.Events;
 namespace Server.Client.Pages;
 
 [Route("/Documents/{DocType}")]
-public class Documents : ComponentBase
+public class Documents : ComponentBase, IDisposable
 {
     [Inject] private IEntityEventStore EntityEventStore { get; set; } = default!;
     [Inject] private IDocumentTypeService DocumentTypeService { get; set; } = default!;
@@ -125,8 +125,9 @@ public class Documents : ComponentBase
     protected override void OnInitialized()
     {
         Console.WriteLine("Documents.OnInitialized");
+        EntityEventStore.RegisterHandler<EntityChangedEvent<Product>>(OnProductChanged);
     }
-    protected override async Task OnInitializedAsync()
+    protected override async Task OnParametersSetAsync()
     {
         isLoading = true;
         ChangeLoaderVisibility(true);
@@ -139,16 +140,15 @@ public class Documents : ComponentBase
 
         await RefreshDocuments();
 
-        EntityEventStore.RegisterHandler<EntityChangedEvent<Product>>(
-            evt => InvokeAsync(async () =>
-            {
-                await RefreshDocuments();
-                StateHasChanged();
-            }));
-
         isLoading = false;
         ChangeLoaderVisibility(false);
     }
+    private void OnProductChanged(EntityChangedEvent<Product> evt) => InvokeAsync(async () =>
+    {
+        await RefreshDocuments();
+        StateHasChanged();
+    });
+    public void Dispose() => EntityEventStore.UnregisterHandler<EntityChangedEvent<Product>>(OnProductChanged);
     private string GetDocumentLink(string docType, string barcode)
     {
         return $"Documents/{docType}/{barcode}";
