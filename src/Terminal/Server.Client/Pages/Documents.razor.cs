@@ -135,8 +135,8 @@ public class Documents : ComponentBase, IDisposable
         var documentTypes = await DocumentTypeService.GetAllAsync();
         documentType = documentTypes.First(dt => dt.Code == DocType);
 
-        var documentStatuss = await DocumentStatusService.GetAllAsync();
-        openDocumentStatus = documentStatuss.First(ds => ds.Code == "open");
+        var documentStatuses = await DocumentStatusService.GetAllAsync();
+        openDocumentStatus = documentStatuses.First(ds => ds.Code == "open");
 
         await RefreshDocuments();
 

@@ -82,7 +82,7 @@ public class Home : ComponentBase
                         card.AddAttribute(34, "ChildContent", (RenderFragment)(content =>
                         {
                             content.OpenComponent<MudBadge>(35);
-                            content.AddComponentParameter(36, "Content", (object)numGTs);
+                            content.AddComponentParameter(36, "Content", numGTs);
                             content.AddComponentParameter(37, "Origin", Origin.CenterRight);
                             content.AddAttribute(38, "ChildContent", (RenderFragment)(badge =>
                             {
@@ -148,27 +148,27 @@ public class Home : ComponentBase
         ChangeLoaderVisibility(true);
 
         Console.WriteLine("Home.OnInitializedAsync");
-        var documentStatuss = await DocumentStatusService.GetAllAsync();
-        var openDocumentStatus = documentStatuss.First(ds => ds.Code == "open");
-        var inTransitDocumentStatus = documentStatuss.First(ds => ds.Code == "in_transit");
+        var documentStatuses = await DocumentStatusService.GetAllAsync();
+        var openDocumentStatus = documentStatuses.First(ds => ds.Code == "open");
+        var inTransitDocumentStatus = documentStatuses.First(ds => ds.Code == "in_transit");
 
         var documentTypes = await DocumentTypeService.GetAllAsync();
 
         var gt = documentTypes.First(dt => dt.Code == "GT");           
-        var documents = (await DocumentService.GetAllOfType((Guid)gt.Id)).Where(d => d.DocumentStatusId == inTransitDocumentStatus.Id).ToList();
-        numGTs = documents.Count();
+        var gtDocuments = (await DocumentService.GetAllOfType((Guid)gt.Id)).Where(d => d.DocumentStatusId == inTransitDocumentStatus.Id).ToList();
+        numGTs = gtDocuments.Count();
 
         var rm = documentTypes.First(dt => dt.Code == "RM");
-        var documents2 = await DocumentService.GetAllOfType((Guid)rm.Id);
-        numRMs = documents2.Count();
+        var rmDocuments = await DocumentService.GetAllOfType((Guid)rm.Id);
+        numRMs = rmDocuments.Count();
 
         var ex = documentTypes.First(dt => dt.Code == "EX");
-        var documents3 = await DocumentService.GetAllOfType((Guid)ex.Id);
-        numEXs = documents3.Count();
+        var exDocuments = await DocumentService.GetAllOfType((Guid)ex.Id);
+        numEXs = exDocuments.Count();
 
         var op = documentTypes.First(dt => dt.Code == "OP");
-        var documents4 = await DocumentService.GetAllOfType((Guid)op.Id);
-        numOPs = documents4.Count();
+        var opDocuments = await DocumentService.GetAllOfType((Guid)op.Id);
+        numOPs = opDocuments.Count();
 
         Console.WriteLine("Home.OnInitializedAsync - Setting IsLoading=false");
         ChangeLoaderVisibility(false);
