@@ -144,12 +144,10 @@ namespace Server.Client.Pages
 
             
 
-            Document document = await DocumentService.FindByBarcodeAsync(Barcode, loadRelations);
-            Console.WriteLine($"Barcode: {this.Barcode}, doc is null: {document == null}");
             document = await DocumentService.FindByBarcodeAsync(Barcode, loadRelations);
-            this.document = document;
+            Console.WriteLine($"Barcode: {Barcode}, doc is null: {document == null}");
 
-            documentLines = this.document?.DocumentLines
+            documentLines = document?.DocumentLines
                 ?.Where(dl => dl.LineType != "section")
                 .Select(dl => new DocumentLineModel(dl))
                 .ToList()
@@ -212,7 +210,7 @@ namespace Server.Client.Pages
             StateHasChanged();
         }
 
-        private async void HandleBarcodeKeyDown(KeyboardEventArgs e)
+        private async void HandleBarcodeKeyUp(KeyboardEventArgs e)
         {
             if (e.Code == "Enter" || e.Key == "Enter")
             {
@@ -393,7 +391,7 @@ namespace Server.Client.Pages
                 selectedLine.DocumentLineAllocations?.Add(relevantDocumentLineAllocation);
             }
 
-            DialogOptions _dialogOptions = new DialogOptions
+            DialogOptions dialogOptions = new DialogOptions
             {
                 Position = DialogPosition.TopCenter,
             };
@@ -401,7 +399,7 @@ namespace Server.Client.Pages
             var parameters = new DialogParameters<QuantityDialog>();
             parameters.Add(x => x.Quantity, 1);
 
-            var dialog = await DialogService.ShowAsync<QuantityDialog>(null, parameters, _dialogOptions);
+            var dialog = await DialogService.ShowAsync<QuantityDialog>(null, parameters, dialogOptions);
             var result = await dialog.Result;
             double lineQuantity = 1;
             if(result is not null && result.Data is not null)
