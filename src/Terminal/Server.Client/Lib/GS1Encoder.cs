@@ -53,8 +53,8 @@ public class GS1Encoder
     public async Task<string[]> TryParse(string str)
     {
         //add gs1 control char at the beginning 
-        var dataStr = '^' + str.Replace('^'.ToString(), string.Empty).Replace('\x1d', '^');
-        var aiDataStr = (str).Replace('^'.ToString(), string.Empty).Replace('\x1d'.ToString(), string.Empty);
+        var dataStr = '^' + str.Replace("^", string.Empty).Replace('\x1d', '^');
+        var aiDataStr = str.Replace("^", string.Empty).Replace("\x1d", string.Empty);
 
 
         //check if the string its valid GS1 func from web ts file
